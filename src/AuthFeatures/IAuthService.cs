@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Domain.Features.AuthFeatures
+{
+    public interface IAuthService
+    {
+        Task<LoginResponseModel> LoginAsync(LoginRequestModel request);
+    }
+}
