@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -30,11 +31,48 @@ public class ApiFixture : WebApplicationFactory<Program>
             ?? "Host=localhost;Database=enterprise_test;Username=enterprise;Password=enterprise");
     }
 
+    // Null fields are left out of the body, as a client that does not send them.
+    private static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web)
+    {
+        DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
+    };
+
     public async Task<(HttpStatusCode Status, JsonElement Body)> Post(string url, object? body)
     {
-        var response = await CreateClient().PostAsJsonAsync(url, body);
+        var response = await CreateClient().PostAsJsonAsync(url, body, Json);
         var text = await response.Content.ReadAsStringAsync();
         return (response.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement);
+    }
+
+    /// <summary>
+    /// Posts, checks for 200 and answers the result's data.
+    /// </summary>
+    public async Task<JsonElement> Ok(string url, object? body)
+    {
+        var (status, json) = await Post(url, body);
+        Assert.True(status == HttpStatusCode.OK, $"{url}: {status} {json}");
+        return json.GetProperty("data");
+    }
+
+    /// <summary>
+    /// Posts, checks the status and answers the result's message.
+    /// </summary>
+    public async Task<string?> Fails(HttpStatusCode expected, string url, object? body)
+    {
+        var (status, json) = await Post(url, body);
+        Assert.Equal(expected, status);
+        return json.GetProperty("message").GetString();
+    }
+
+    public async Task<int> CreateStaff(string name, string? joinDate = null, decimal baseSalary = 300000, string? emergencyPhone = null)
+    {
+        await Ok("api/Staff/Create", new
+        {
+            name, gender = "Male", nrc = "12/YAGANA(N)123456", position = "Clerk", phone = "+95 9 123 456 789",
+            address = "Yangon", joinDate, baseSalary, emergencyContactName = emergencyPhone == null ? null : "Daw Mya",
+            emergencyContactPhone = emergencyPhone
+        });
+        return Query(db => db.Staff.Where(x => x.Name == name).Max(x => x.Id));
     }
 
     /// <summary>

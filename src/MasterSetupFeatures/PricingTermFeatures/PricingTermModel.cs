@@ -31,18 +31,16 @@ namespace Domain.Features.MasterSetupFeatures.PricingTermFeatures
         [Range(0, double.MaxValue, ErrorMessage = "ဖြန့်ချိဈေးသည် ၀ သို့မဟုတ် ၀ ထက် ကြီးရပါမည်။")]
         public decimal DistributionPrice { get; set; }
         /// <summary>
-        /// DateOnly is a value type, so a missing date arrives as its default value and Required
-        /// does not reject it.
+        /// Nullable, so a missing date arrives as null and Required rejects it.
         /// </summary>
         [Required(ErrorMessage = "သတ်မှတ်နေ့စွဲ ထည့်သွင်းရန် လိုအပ်ပါသည်။")]
-        public DateOnly EffectiveDate { get; set; }
+        public DateOnly? EffectiveDate { get; set; }
         public string? Remark { get; set; }
         /// <summary>
-        /// CreatedBy is an int here while ModifiedBy is a string, and the response model holds
-        /// ModifiedBy as a nullable int.
+        /// ModifiedBy is a nullable int, as the response model holds it.
         /// </summary>
         public int CreatedBy { get; set; }
-        public string? ModifiedBy { get; set; }
+        public int? ModifiedBy { get; set; }
     }
 
     #region Response
