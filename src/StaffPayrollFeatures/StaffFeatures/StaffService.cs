@@ -300,9 +300,10 @@ namespace Domain.Features.StaffPayrollFeatures.StaffFeatures
                 return Result<StaffResponseModel>.ValidationError("မှတ်ပုံတင် ပုံစံ မမှန်ပါ။ ဥပမာ - 12/YAGANA(N)123456");
             }
 
-            // The emergency phone is validated as well, so a create or update with no emergency
-            // phone always fails here, because an empty string does not match.
-            if (!IsValidMyanmarPhone(request.Phone) || !IsValidMyanmarPhone(request.EmergencyContactPhone))
+            // The emergency phone is validated only when one is given, since a staff member may
+            // have no emergency contact.
+            if (!IsValidMyanmarPhone(request.Phone) ||
+                (!string.IsNullOrEmpty(request.EmergencyContactPhone) && !IsValidMyanmarPhone(request.EmergencyContactPhone)))
             {
                 return Result<StaffResponseModel>.ValidationError("ဖုန်းနံပါတ် ပုံစံ မမှန်ပါ။ 09 ဖြင့် စတင်သော နံပါတ် ထည့်ပါ။");
             }
