@@ -117,9 +117,6 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                     .GroupBy(x => x.StaffId)
                     .ToDictionary(g => g.Key, g => g.ToList());
 
-                // Outstanding salary advance summed over the staff on this page.
-                var advanceOwed = unsettledAdvances.Sum(a => a.RemainingAmount);
-
                 var existingPayrollsByStaffId = await _context.StaffPayrolls
                     .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) && x.PayrollMonth == monthStart)
                     .ToListAsync();
@@ -141,6 +138,8 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                     // Each advance contributes its monthly amount capped at its balance, the same
                     // way settlement deducts it.
                     var advanceDeduction = staffAdvances.Sum(a => Math.Min(a.MonthlyRepaymentAmount, a.RemainingAmount));
+                    // The staff member's own outstanding balance, as the detail shows it.
+                    var advanceOwed = staffAdvances.Sum(a => a.RemainingAmount);
                     var attendanceCounts2 = attendanceCounts.TryGetValue(staff.Id, out var ac) ? ac : AttendanceCounts.None;
 
                     existingPayrollsByStaffIdMap.TryGetValue(staff.Id, out var existingPayroll);
@@ -157,6 +156,9 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                         baseSalaryUsed = existingPayroll.BaseSalary;
                         netPayable = existingPayroll.NetPayable;
                         paymentStatus = existingPayroll.PaymentStatus;
+                        totalBenefits = existingPayroll.TotalBenefits;
+                        totalDeductions = existingPayroll.TotalDeductions;
+                        advanceDeduction = existingPayroll.AdvanceDeduction;
                     }
                     else if (hasJobHistory)
                     {
