@@ -34,7 +34,8 @@ builder.Services.AddScoped<IStaffAttendanceService, StaffAttendanceService>();
 builder.Services.AddScoped<IStaffBenefitDeductionService, StaffBenefitDeductionService>();
 builder.Services.AddScoped<ISalaryPayoutService, SalaryPayoutService>();
 
-// GetAll needs no payload, so an empty body binds as null instead of failing.
+// GetAll needs no payload, so an empty body binds as null, and the unused object parameter is
+// not implicitly required, instead of failing.
 builder.Services.AddControllers(options =>
 {
     options.AllowEmptyInputInBodyModelBinding = true;
