@@ -22,7 +22,7 @@ namespace Domain.Features.AuthFeatures
             if (user == null)
                 return new LoginResponseModel { IsSuccess = false, Message = "Invalid username." };
 
-            if (user.PasswordHash != request.Password)
+            if (!BCrypt.Net.BCrypt.Verify(request.Password, user.PasswordHash))
                 return new LoginResponseModel { IsSuccess = false, Message = "Wrong password." };
 
             if (user.IsActive == false)

@@ -12,8 +12,9 @@ public class AuthTests : IClassFixture<ApiFixture>
         _api = api;
         if (!_api.Query(db => db.Users.Any()))
         {
-            _api.Seed(new User { Username = "admin", PasswordHash = "secret", IsActive = true },
-                new User { Username = "left", PasswordHash = "secret", IsActive = false });
+            var hash = BCrypt.Net.BCrypt.HashPassword("secret");
+            _api.Seed(new User { Username = "admin", PasswordHash = hash, IsActive = true },
+                new User { Username = "left", PasswordHash = hash, IsActive = false });
         }
     }
 

@@ -55,6 +55,18 @@ public class StaffAttendanceTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public async Task MarkBatch_WithTwoLiveRowsForADayUpdatesTheLatest()
+    {
+        var id = await _api.CreateStaff("duplicate");
+        _api.Seed(new StaffAttendance { StaffId = id, AttendanceDate = new DateOnly(2031, 3, 7), Status = "PRESENT", CreatedDate = new DateTime(2031, 3, 7) },
+            new StaffAttendance { StaffId = id, AttendanceDate = new DateOnly(2031, 3, 7), Status = "LATE", CreatedDate = new DateTime(2031, 3, 8) });
+
+        await Mark(Entry(id, "2031-03-07", "ABSENT"));
+
+        Assert.Equal(new[] { "PRESENT", "ABSENT" }, _api.Query(db => db.StaffAttendances.Where(x => x.StaffId == id).OrderBy(x => x.Id).Select(x => x.Status).ToList()));
+    }
+
+    [Fact]
     public async Task WeeklyGrid_ShowsDaysTotalsSupervisorAndRule()
     {
         var supervisor = await _api.CreateStaff("grid-boss");

@@ -74,6 +74,17 @@ public class StaffTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public async Task Update_OnTheDayTheHistoryStartsReplacesIt()
+    {
+        var id = await _api.CreateStaff("same-day");
+
+        await _api.Ok("api/Staff/Update", Request(id, "same-day", position: "Supervisor"));
+
+        var live = _api.Query(db => db.StaffJobHistories.Single(x => x.StaffId == id && !x.DelFg));
+        Assert.Equal(("Supervisor", Today, (DateOnly?)null), (live.Position, live.EffectiveStartDate, live.EffectiveEndDate));
+    }
+
+    [Fact]
     public async Task GetById_AnswersStaffWithContactOrNotFound()
     {
         var id = await _api.CreateStaff("by-id", emergencyPhone: "09987654321");

@@ -196,13 +196,13 @@ public class StaffAttendanceService : IStaffAttendanceService {
 
             List<int> staffIds = entries.Select(e => e.StaffId).Distinct().ToList();
             List<DateOnly> dates = entries.Select(e => e.AttendanceDate).Distinct().ToList();
-            // Keyed on (StaffId, AttendanceDate), so the query must return at most one non-deleted
-            // row per staff per date; a second row for the same pair makes ToDictionaryAsync throw
-            // and fails the whole batch. The read paths tolerate such duplicates by keeping the
-            // latest, but this path does not.
-            Dictionary<(int StaffId, DateOnly AttendanceDate), StaffAttendance> existingByKey = await _context.StaffAttendances
+            // Keyed on (StaffId, AttendanceDate). Where several non-deleted rows share a pair, the
+            // latest is kept and updated, the same rule the read paths use, so it is the one shown.
+            Dictionary<(int StaffId, DateOnly AttendanceDate), StaffAttendance> existingByKey = (await _context.StaffAttendances
                 .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) && dates.Contains(x.AttendanceDate))
-                .ToDictionaryAsync(x => (x.StaffId, x.AttendanceDate));
+                .ToListAsync())
+                .GroupBy(x => (x.StaffId, x.AttendanceDate))
+                .ToDictionary(g => g.Key, g => g.OrderByDescending(x => x.ModifiedDate ?? x.CreatedDate).First());
 
             // New rows are staged by key so that repeated entries for the same staff and date
             // within one batch collapse into a single insert, with the last entry's values

@@ -157,14 +157,22 @@ namespace Domain.Features.StaffPayrollFeatures.StaffFeatures
 
             // A new history row is written on every update, even when position and salary are
             // unchanged. Rows still open today or later are closed at yesterday, so the new row
-            // starting today never overlaps them.
+            // starting today never overlaps them; a row that starts today or later is replaced by
+            // the new row and soft deleted, as it cannot end before its own start.
             var activeJobs = await _context.StaffJobHistories
                 .Where(x => x.StaffId == entity.Id && !x.DelFg && (x.EffectiveEndDate == null || x.EffectiveEndDate >= today))
                 .ToListAsync();
 
             foreach (var job in activeJobs)
             {
-                job.EffectiveEndDate = yesterday;
+                if (job.EffectiveStartDate >= today)
+                {
+                    job.DelFg = true;
+                }
+                else
+                {
+                    job.EffectiveEndDate = yesterday;
+                }
                 job.ModifiedDate = _baseService.CurrentMyanmarDateTime;
                 if (request.ModifiedBy.HasValue)
                 {
