@@ -8,7 +8,6 @@ using Shared.Extensions;
 using Shared.Models;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 
 namespace Domain.Features.ExpenseFeatures.AccountsReceivableFeatures
@@ -203,17 +202,9 @@ namespace Domain.Features.ExpenseFeatures.AccountsReceivableFeatures
 
         private static List<string> GetSearchableColumns()
         {
-            const int count = 6;
-            var columns = new List<string>(count);
-            CollectionsMarshal.SetCount(columns, count);
-            var span = CollectionsMarshal.AsSpan(columns);
-            span[0] = nameof(AccountsReceivableResponseModel.ArCode);
-            span[1] = nameof(AccountsReceivableResponseModel.CustomerName);
-            span[2] = nameof(AccountsReceivableResponseModel.InvoiceNo);
-            span[3] = nameof(AccountsReceivableResponseModel.Status);
-            span[4] = nameof(AccountsReceivableResponseModel.PaymentMethod);
-            span[5] = nameof(AccountsReceivableResponseModel.Remark);
-            return columns;
+            return [nameof(AccountsReceivableResponseModel.ArCode), nameof(AccountsReceivableResponseModel.CustomerName),
+                nameof(AccountsReceivableResponseModel.InvoiceNo), nameof(AccountsReceivableResponseModel.Status),
+                nameof(AccountsReceivableResponseModel.PaymentMethod), nameof(AccountsReceivableResponseModel.Remark)];
         }
 
         IQueryable<AccountsReceivableResponseModel> GetQuery(bool includeDeleted = false)
