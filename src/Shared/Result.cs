@@ -26,9 +26,9 @@ namespace Shared
             return new Result<T> { IsSuccess = true, Message = message, Type = EnumRespType.Success };
         }
 
-        public static Result<T> NotFoundError(string message, T? data = default)
+        public static Result<T> NotFoundError(string message)
         {
-            return new Result<T> { Data = data, Message = message, Type = EnumRespType.NotFound };
+            return new Result<T> { Message = message, Type = EnumRespType.NotFound };
         }
 
         public static Result<T> BadRequestError(string message)
@@ -36,9 +36,9 @@ namespace Shared
             return new Result<T> { Message = message, Type = EnumRespType.BadRequest };
         }
 
-        public static Result<T> ValidationError(string message, T? data = default)
+        public static Result<T> ValidationError(string message)
         {
-            return new Result<T> { Data = data, Message = message, Type = EnumRespType.ValidationError };
+            return new Result<T> { Message = message, Type = EnumRespType.ValidationError };
         }
 
         public static Result<T> DuplicateRecordError(string message)

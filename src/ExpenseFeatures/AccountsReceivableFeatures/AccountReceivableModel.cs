@@ -78,7 +78,7 @@ namespace Domain.Features.ExpenseFeatures.AccountsReceivableFeatures
 
     public class AccountsReceivableListRequestModel
     {
-        public Shared.PageSettingModel PageSetting { get; set; } = new();
+        public PageSettingModel PageSetting { get; set; } = new();
         public string? SearchKeyword { get; set; }
         public bool IncludeDeleted { get; set; }
     }

@@ -7,6 +7,7 @@ using Shared;
 using Shared.Base;
 using Shared.Extensions;
 using Shared.Models;
+using System.Globalization;
 using System.Linq;
 
 namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
@@ -633,7 +634,7 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
             // A parseable TargetMonth in "yyyy-MM" form takes precedence over EntryDate. Any other
             // form, such as "2024-5", falls back to EntryDate.
             if (!string.IsNullOrWhiteSpace(targetMonth) &&
-                DateOnly.TryParseExact(targetMonth, "yyyy-MM", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var target))
+                DateOnly.TryParseExact(targetMonth, "yyyy-MM", CultureInfo.InvariantCulture, DateTimeStyles.None, out var target))
             {
                 return target.Year == monthStart.Year && target.Month == monthStart.Month;
             }
@@ -642,7 +643,7 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
             return entryDate.Year == monthStart.Year && entryDate.Month == monthStart.Month;
         }
 
-        private static int GetAllowedAbsentDays(Domain.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures.AttendanceBonusSettingResponseModel? bonusSetting)
+        private static int GetAllowedAbsentDays(AttendanceBonusSettingResponseModel? bonusSetting)
         {
             // With no setting for the month, no absence is allowed and the bonus amount is 0, so
             // any absence is deducted.

@@ -31,7 +31,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
         try {
             // An equal start and end is allowed and gives a one-day grid.
             if (request.WeekEnd < request.WeekStart) {
-                return Result<PagingResponse<StaffAttendanceGridRowResponseModel>>.ValidationError("ရက်စွဲအပိုင်းအခြား မမှန်ကန်ပါ။", null);
+                return Result<PagingResponse<StaffAttendanceGridRowResponseModel>>.ValidationError("ရက်စွဲအပိုင်းအခြား မမှန်ကန်ပါ။");
             }
             PageSettingModel pageSetting = request.PageSetting ?? new PageSettingModel();
 
@@ -64,7 +64,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
 
             // One rule for the whole payroll month applies to every row on the page; it may be
             // null, in which case the rule fields stay null and BonusAmount is 0.
-            Domain.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures.AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.PayrollYear, request.PayrollMonth);
+            AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.PayrollYear, request.PayrollMonth);
 
             // The month range is independent of WeekStart/WeekEnd, so the totals cover the full
             // payroll month even when the visible week crosses into another month. For example,
@@ -155,7 +155,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
                 .ToListAsync();
             Dictionary<int, List<StaffAttendance>> attendanceByStaff = monthRows.GroupBy(x => x.StaffId).ToDictionary(g => g.Key, g => g.ToList());
 
-            Domain.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures.AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.Year, request.Month);
+            AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.Year, request.Month);
 
             List<StaffAttendanceMonthlyPayrollRowResponseModel> rows = new List<StaffAttendanceMonthlyPayrollRowResponseModel>();
             foreach (Staff staff in staffList) {
@@ -191,7 +191,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
         try {
             List<StaffAttendanceMarkRequestModel> entries = request.Entries ?? new List<StaffAttendanceMarkRequestModel>();
             if (entries.Count == 0) {
-                return Result<StaffAttendanceMarkBatchResponseModel>.ValidationError("မှတ်တမ်း ထည့်သွင်းရန် လိုအပ်ပါသည်။", null);
+                return Result<StaffAttendanceMarkBatchResponseModel>.ValidationError("မှတ်တမ်း ထည့်သွင်းရန် လိုအပ်ပါသည်။");
             }
 
             List<int> staffIds = entries.Select(e => e.StaffId).Distinct().ToList();
@@ -302,7 +302,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
         try {
             Staff? staff = await _context.Staff.FirstOrDefaultAsync(x => x.Id == request.StaffId && !x.DelFg);
             if (staff == null) {
-                return Result<StaffAttendanceDetailResponseModel>.NotFoundError("{0} is not found.".Format("Staff"), null);
+                return Result<StaffAttendanceDetailResponseModel>.NotFoundError("{0} is not found.".Format("Staff"));
             }
 
             DateOnly periodStart = new DateOnly(request.PayrollYear, request.PayrollMonth, 1);
@@ -329,7 +329,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
             int presentCount = days.Count(d => d.Status == "PRESENT");
             int absentCount = days.Count(d => d.Status == "ABSENT");
 
-            Domain.Features.StaffPayrollFeatures.AttendanceBonusSettingFeatures.AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.PayrollYear, request.PayrollMonth);
+            AttendanceBonusSettingResponseModel? applicableRule = await _attendanceBonusSettingService.GetRuleForMonthAsync(request.PayrollYear, request.PayrollMonth);
 
             return Result<StaffAttendanceDetailResponseModel>.Success(new StaffAttendanceDetailResponseModel {
                 StaffId = staff.Id,
