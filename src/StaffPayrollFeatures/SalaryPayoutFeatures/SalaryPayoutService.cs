@@ -79,34 +79,34 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                     .ToListAsync();
                 var jobHistoriesByStaffId = jobHistories
                     .GroupBy(x => x.StaffId)
-                    .ToDictionary(q => q.Key, q => q.OrderByDescending(qq => qq.EffectiveStartDate).First());
+                    .ToDictionary(g => g.Key, g => g.OrderByDescending(x => x.EffectiveStartDate).First());
 
                 // Per-staff data is queried only for the staff on this page.
-                var attendanceCountsByStaffId = await _context.StaffAttendances
+                var attendanceRows = await _context.StaffAttendances
                     .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) &&
                                 x.AttendanceDate >= monthStart && x.AttendanceDate <= monthEnd)
                     .Select(x => new { x.StaffId, x.Status })
                     .ToListAsync();
-                var attendanceCounts = attendanceCountsByStaffId
+                var attendanceCountsByStaffId = attendanceRows
                     .GroupBy(x => x.StaffId)
                     .ToDictionary(g => g.Key, g => CountAttendance(g.Select(x => x.Status)));
 
                 // The MONTHLY_CLEARING and unsettled filters run in SQL. The month match runs in
                 // memory because it parses TargetMonth.
-                var benefitTotals = await _context.StaffBenefits
+                var benefits = await _context.StaffBenefits
                     .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) && !x.IsSettled &&
                                 x.PayoutFrequency == "MONTHLY_CLEARING")
                     .ToListAsync();
-                var benefitTotalsByStaffId = benefitTotals
+                var benefitTotalsByStaffId = benefits
                     .Where(x => IsInPayrollMonth(x.EntryDate, x.TargetMonth, monthStart))
                     .GroupBy(x => x.StaffId)
                     .ToDictionary(g => g.Key, g => g.Sum(x => x.Amount));
 
-                var deductionTotals = await _context.StaffDeductions
+                var deductions = await _context.StaffDeductions
                     .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) && !x.IsSettled &&
                                 x.PayoutFrequency == "MONTHLY_CLEARING")
                     .ToListAsync();
-                var deductionTotalsByStaffId = deductionTotals
+                var deductionTotalsByStaffId = deductions
                     .Where(x => IsInPayrollMonth(x.EntryDate, x.TargetMonth, monthStart))
                     .GroupBy(x => x.StaffId)
                     .ToDictionary(g => g.Key, g => g.Sum(x => x.Amount));
@@ -118,10 +118,10 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                     .GroupBy(x => x.StaffId)
                     .ToDictionary(g => g.Key, g => g.ToList());
 
-                var existingPayrollsByStaffId = await _context.StaffPayrolls
+                var existingPayrolls = await _context.StaffPayrolls
                     .Where(x => !x.DelFg && staffIds.Contains(x.StaffId) && x.PayrollMonth == monthStart)
                     .ToListAsync();
-                var existingPayrollsByStaffIdMap = existingPayrollsByStaffId.ToDictionary(x => x.StaffId);
+                var existingPayrollsByStaffId = existingPayrolls.ToDictionary(x => x.StaffId);
 
                 var bonusSetting = await _attendanceBonusSettingService.GetRuleForMonthAsync(
                     monthStart.Year, monthStart.Month);
@@ -141,9 +141,9 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                     var advanceDeduction = staffAdvances.Sum(a => Math.Min(a.MonthlyRepaymentAmount, a.RemainingAmount));
                     // The staff member's own outstanding balance, as the detail shows it.
                     var advanceOwed = staffAdvances.Sum(a => a.RemainingAmount);
-                    var attendanceCounts2 = attendanceCounts.TryGetValue(staff.Id, out var ac) ? ac : AttendanceCounts.None;
+                    var attendanceCounts = attendanceCountsByStaffId.TryGetValue(staff.Id, out var ac) ? ac : AttendanceCounts.None;
 
-                    existingPayrollsByStaffIdMap.TryGetValue(staff.Id, out var existingPayroll);
+                    existingPayrollsByStaffId.TryGetValue(staff.Id, out var existingPayroll);
 
                     // An existing payroll row for this month supplies the figures, the same way the detail screen does.
                     decimal baseSalaryUsed;
@@ -169,7 +169,7 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
                         var proratedRemainingDays = GetProratedRemainingDays(staff.JoinDate, monthStart, calendarDaysInMonth);
                         var amounts = ComputeAmounts(
                             jobHistory!.BaseSalary, calendarDaysInMonth, proratedRemainingDays,
-                            attendanceCounts2.MarkedDays, attendanceCounts2.AbsentDays,
+                            attendanceCounts.MarkedDays, attendanceCounts.AbsentDays,
                             GetAllowedAbsentDays(bonusSetting), bonusSetting?.BonusAmount ?? 0m,
                             totalBenefits, totalDeductions, advanceDeduction);
                         baseSalaryUsed = amounts.BaseSalaryUsed;
@@ -488,13 +488,13 @@ namespace Domain.Features.StaffPayrollFeatures.SalaryPayoutFeatures
             var proratedRemainingDays = GetProratedRemainingDays(staff.JoinDate, monthStart, calendarDaysInMonth);
 
             // --- attendance bonus / absence deduction ---
-            var attendanceCounts = await _context.StaffAttendances
+            var attendanceStatuses = await _context.StaffAttendances
                 .Where(x => !x.DelFg && x.StaffId == staff.Id &&
                             x.AttendanceDate >= monthStart && x.AttendanceDate <= monthEnd)
                 .Select(x => x.Status)
                 .ToListAsync();
 
-            var counts = CountAttendance(attendanceCounts);
+            var counts = CountAttendance(attendanceStatuses);
             var totalAbsentDays = counts.AbsentDays;
 
             // --- benefits / deductions (MONTHLY_CLEARING, unsettled rows targeting this month) ---

@@ -35,7 +35,7 @@ public class StaffAttendanceService : IStaffAttendanceService {
             }
             PageSettingModel pageSetting = request.PageSetting ?? new PageSettingModel();
 
-            IQueryable<Staff> staffQueryable = _context.Staff.Where(x => !x.DelFg).OrderBy(x => x.StaffCode).AsQueryable();
+            IQueryable<Staff> staffQueryable = _context.Staff.Where(x => !x.DelFg).OrderBy(x => x.StaffCode);
             staffQueryable = staffQueryable.Search(pageSetting, new List<string> { "StaffCode", "Name" });
             staffQueryable = staffQueryable.Sort(pageSetting);
             // The total is counted after search but before paging, so TotalCount reflects every
